@@ -120,7 +120,7 @@ namespace solvira.squatvr
                     // DicSquats is indexed by SquatNumber - 1, so squat numbers start at 1.
                     if (IsLastStarOfSquat && AppManager.Instance.DicSquats[SquatNumber - 1])
                     {
-                        AppManager.Instance.PlaySoundWin();
+                        AppManager.Instance.PlaySoundWinSquat();
                         AppManager.Instance.SetTargetWin();
                     }
                     else

@@ -1,0 +1,7 @@
+namespace solvira.squatvr
+{
+	public class SliderInfo
+	{
+		public float DefaultValue;
+	}
+}
