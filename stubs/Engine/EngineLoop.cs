@@ -29,7 +29,7 @@ namespace UnityEngine
 
 		/// <summary>Frames keep to real time unless turned off (tests).</summary>
 		public static bool Paced { get; set; } = true;
-		public static bool InFrame { get; private set; }
+		internal static bool InFrame { get; private set; }
 		public static IReadOnlyList<GameObject> Objects => scene;
 		internal static double Now => frame * (double)Time.fixedDeltaTime;
 
