@@ -56,6 +56,15 @@ namespace UnityEngine.UI
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable { get; set; } = true;
+
+		/// <summary>Stores the value and fires the event, only when the value changes.</summary>
+		internal static void Change<T>(ref T current, T value, UnityEvent<T> changed)
+		{
+			if (EqualityComparer<T>.Default.Equals(value, current))
+				return;
+			current = value;
+			changed.Invoke(current);
+		}
 	}
 
 	public class Button : Selectable
@@ -85,14 +94,7 @@ namespace UnityEngine.UI
 		public float value
 		{
 			get => current;
-			set
-			{
-				float clamped = Mathf.Clamp(value, min, max);
-				if (clamped == current)
-					return;
-				current = clamped;
-				onValueChanged.Invoke(current);
-			}
+			set => Change(ref current, Mathf.Clamp(value, min, max), onValueChanged);
 		}
 	}
 
@@ -115,10 +117,7 @@ namespace UnityEngine.UI
 				value = value ?? "";
 				if (characterLimit > 0 && value.Length > characterLimit)
 					value = value.Substring(0, characterLimit);
-				if (value == current)
-					return;
-				current = value;
-				onValueChanged.Invoke(current);
+				Change(ref current, value, onValueChanged);
 			}
 		}
 
@@ -141,13 +140,7 @@ namespace UnityEngine.UI
 		public int value
 		{
 			get => current;
-			set
-			{
-				if (value == current)
-					return;
-				current = value;
-				onValueChanged.Invoke(current);
-			}
+			set => Change(ref current, value, onValueChanged);
 		}
 	}
 
@@ -160,13 +153,7 @@ namespace UnityEngine.UI
 		public bool isOn
 		{
 			get => on;
-			set
-			{
-				if (value == on)
-					return;
-				on = value;
-				onValueChanged.Invoke(on);
-			}
+			set => Change(ref on, value, onValueChanged);
 		}
 	}
 }
