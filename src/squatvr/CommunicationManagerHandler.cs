@@ -17,11 +17,12 @@ namespace solvira.squatvr
 		void Start()
 		{
 			string folder = Application.dataPath + "/../";
-			if (File.Exists(folder + "gp_input.json"))
+			string input = folder + "gp_input.json";
+			if (File.Exists(input))
 			{
 				CommunicationManagerInstance.InputSettings.Settings.SessionParametersManager.ParameterManager.Parameters =
-					JsonConvert.DeserializeObject<Dictionary<string, Parameter>>(File.ReadAllText(folder + "gp_input.json"));
-				Debug.Log("INPUT LOADED FROM " + folder + "gp_input.json");
+					JsonConvert.DeserializeObject<Dictionary<string, Parameter>>(File.ReadAllText(input));
+				Debug.Log("INPUT LOADED FROM " + input);
 				InputLoaded = true;
 			}
 			else if (File.Exists(folder + "gp.lock"))
