@@ -93,7 +93,7 @@ namespace solvira.squatvr
                     sp = speed * Mathf.Exp(-(x * 3 * (x * 2)));
                 }
 
-                transform.Translate(dir * sp * 0.01f);
+                transform.Translate(dir * sp * 0.01f, Space.World);
 
                 if (rotateTowardsPoints)
                     transform.rotation = Quaternion.LookRotation(nextPoint - transform.position);

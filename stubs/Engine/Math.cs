@@ -58,6 +58,14 @@ namespace UnityEngine
 
 		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
+		/// <summary>Rotates v: v + 2w(u × v) + 2u × (u × v), with u the vector part.</summary>
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			var u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = Vector3.Cross(u, v) * 2;
+			return v + t * q.w + Vector3.Cross(u, t);
+		}
+
 		/// <summary>The rotation whose forward axis is forward and whose up axis is nearest world up.</summary>
 		public static Quaternion LookRotation(Vector3 forward)
 		{

@@ -147,10 +147,14 @@ namespace UnityEngine
 			position = world;
 		}
 
-		public void Translate(Vector3 translation) => position += translation;
+		/// <summary>As in Unity, the translation is along the transform's own axes unless World is given.</summary>
+		public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
+			position += relativeTo == Space.World ? translation : rotation * translation;
 
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 	}
+
+	public enum Space { World, Self }
 
 	public class Behaviour : Component
 	{
