@@ -46,6 +46,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void StarsComeWhenTheTargetHasNoRenderer()
+		{
+			Host = new Example.Host(new string[0]);
+			Object.DestroyImmediate(Find("Target").GetComponent<Renderer>());
+			Run("click StartExercise", "wait 0.1", "click Start", "wait 1");
+			Assert.NotEmpty(Star.AllStars);
+		}
+
+		[Fact]
 		public void SquatsAreNumberedAndSucceedOnlyWhenEveryStarIsMet()
 		{
 			Start();

@@ -195,7 +195,10 @@ namespace solvira.squatvr
 			// These run even while paused, so a fade in progress still completes and changed
 			// settings apply at once.
 			RecalcVariables();
-			UpdateColorTarget();
+			if(targetMaterial != null)
+			{
+				UpdateColorTarget();
+			}
 
 			// Blocks spawning while SpawnStar waits out a transition, so only one coroutine is
 			// waiting at a time.
