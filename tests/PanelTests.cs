@@ -179,6 +179,11 @@ namespace Tests
 			Run("set uiNbrStarsBottomBlockLabel 7");
 			EngineLoop.Frame();
 			Assert.Equal(7, V.NbrStarsBottom);
+			// The next fixed step puts back the count derived from the times.
+			EngineLoop.Frame();
+			Run("set uiNbrStarsBottomBlockLabel -1");
+			EngineLoop.Frame();
+			Assert.Equal((0, "0"), (V.NbrStarsBottom, Text("uiNbrStarsBottomBlockLabel")));
 		}
 
 		[Fact]

@@ -50,8 +50,10 @@ namespace solvira.squatvr
 
         public void SetStars(int nbr)
         {
-            // Capped at the number of star images; negative values are not clamped.
-            if (nbr <= stars.Length)
+            // Kept between 0 and the number of star images.
+            if (nbr < 0)
+                val = 0;
+            else if (nbr <= stars.Length)
                 val = nbr;
             else
                 val = stars.Length;
