@@ -53,7 +53,7 @@ namespace Tests
 		[Fact]
 		public void StandingSequencesGoToTheBottomWhenTheSquatIsAbove()
 		{
-			LoadIn(PlatformWith(@"{ ""1"": { ""Name"": { ""French"": ""Hauteur en squat"" }, ""Content"": ""2.00"" },
+			LoadIn(PlatformWith(@"{ ""1"": { ""Name"": { ""French"": ""Hauteur en squat"" }, ""Content"": ""2,00"" },
 				""2"": { ""Name"": { ""French"": ""Séquences debout"" }, ""Content"": 4 },
 				""3"": { ""Name"": { ""French"": ""Séquences en squat"" }, ""Content"": 2 } }"));
 			Assert.Equal(0.3f, V.SquatAmplitude, 4);

@@ -21,6 +21,8 @@ namespace Tests
 			Run("set uiHeight abc");
 			Assert.Equal("2.50", Field("uiHeight"));
 			Assert.Equal(2.5f, V.UserHeight);
+			Run("set uiHeight 1,75", "wait 0.04");
+			Assert.Equal(1.75f, V.UserHeight);
 			Run("head 0 1.62 0", "click Calibrate");
 			Assert.Equal(1.62f, V.UserHeight, 3);
 		}
@@ -50,6 +52,7 @@ namespace Tests
 		[InlineData("8", "3", "8", "2.4", 2.4994)]
 		[InlineData("-2", "7", "0", "7", 0.1778)]
 		[InlineData("5", "-1", "5", "0.0", 1.524)]
+		[InlineData("5", "8,5", "5", "8,5", 1.7399)]
 		public void ImperialHeightIsCappedAndNegativesGoToZero(string feet, string inches, string shownFeet, string shownInches, double metres)
 		{
 			Start("--units", "Imperial");
@@ -92,6 +95,8 @@ namespace Tests
 			Assert.Equal(30, Get<Slider>("uiTimeHoldUpSlider").value);
 			Run("set uiTimeHoldDown 0.01");
 			Assert.Equal(0.1f, V.TimeHoldDown);
+			Run("set uiTimeTransition 1,5");
+			Assert.Equal(1.5f, V.TimeTransition);
 			// A slider is not echoed into its field within 0.1 s of an edit.
 			Run("set uiTimeHoldUpSlider 3");
 			Assert.Equal("45", Field("uiTimeHoldUp"));

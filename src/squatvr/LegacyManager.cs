@@ -1,3 +1,4 @@
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,11 +42,10 @@ namespace solvira.squatvr
                         Debug.Log("* IMPORTING LEGACY " + p.Value.Name["French"]);
                         isLegacy = true;
                         var d = 0f;
-                        // The retry with a comma covers cultures whose decimal separator is a
-                        // comma.
-                        if (float.TryParse(p.Value.Content.ToString(), out d))
+                        // The retry reads a decimal comma as a point.
+                        if (float.TryParse(p.Value.Content.ToString(), NumberStyles.Float, CultureInfo.CurrentCulture, out d))
                             Variables.Instance.SquatAmplitude = d - Variables.Instance.UserHeight;
-                        else if (float.TryParse(p.Value.Content.ToString().Replace(".", ","), out d))
+                        else if (float.TryParse(p.Value.Content.ToString().Replace(",", "."), out d))
                             Variables.Instance.SquatAmplitude = d - Variables.Instance.UserHeight;
 
                         Dbg("    AMPLITUDE : " + d.ToString("0.00") + " - " + Variables.Instance.UserHeight.ToString("0.00") + " = " + Variables.Instance.SquatAmplitude.ToString("0.00"));

@@ -260,7 +260,7 @@ namespace solvira.squatvr
                 Debug.Log("SPEED AT START : " + SpeedValueGP.text);
                 float val;
 
-                if (float.TryParse(SpeedValueGP.text, out val))
+                if (float.TryParse(SpeedValueGP.text, NumberStyles.Float, CultureInfo.CurrentCulture, out val))
                 {
                     Debug.Log("SPEED , " + val + "  " + (val * 20) * FixedDeltaTime);
                     // Internal speed is m/s × 20 × FixedDeltaTime. For example, 1.0 m/s gives 1.0
@@ -268,7 +268,7 @@ namespace solvira.squatvr
                     // out.
                     Variables.Instance.SquatSpeed = val * 20 * FixedDeltaTime;
                 }
-                else if (float.TryParse(SpeedValueGP.text.Replace(".", ","), out val))
+                else if (float.TryParse(SpeedValueGP.text.Replace(",", "."), out val))
                 {
                     Debug.Log("SPEED . " + val + "  " + (val * 20) * FixedDeltaTime);
                     Variables.Instance.SquatSpeed = val * 20 * FixedDeltaTime;
@@ -319,9 +319,9 @@ namespace solvira.squatvr
                 // depends on each value's own band (see CalcTimeIncrement).
                 if (leftPressed && uiTimeHoldDown != null && uiTimeHoldUp != null && uiTimeTransition != null)
                 {
-                    float timeHoldDown = float.Parse(uiTimeHoldDown.text);
-                    float timeHoldUp = float.Parse(uiTimeHoldUp.text);
-                    float timeTransition = float.Parse(uiTimeTransition.text);
+                    float timeHoldDown = float.Parse(uiTimeHoldDown.text.Replace(",", "."));
+                    float timeHoldUp = float.Parse(uiTimeHoldUp.text.Replace(",", "."));
+                    float timeTransition = float.Parse(uiTimeTransition.text.Replace(",", "."));
 
                     // Stamps the edit time so the slider callbacks don't echo their old value back
                     // into the fields for 0.1 s.
@@ -334,9 +334,9 @@ namespace solvira.squatvr
 
                 if (rightPressed && uiTimeHoldDown != null && uiTimeHoldUp != null && uiTimeTransition != null)
                 {
-                    float timeHoldDown = float.Parse(uiTimeHoldDown.text);
-                    float timeHoldUp = float.Parse(uiTimeHoldUp.text);
-                    float timeTransition = float.Parse(uiTimeTransition.text);
+                    float timeHoldDown = float.Parse(uiTimeHoldDown.text.Replace(",", "."));
+                    float timeHoldUp = float.Parse(uiTimeHoldUp.text.Replace(",", "."));
+                    float timeTransition = float.Parse(uiTimeTransition.text.Replace(",", "."));
 
                     OnTimeEdited();
 
@@ -429,9 +429,9 @@ namespace solvira.squatvr
 
                         // The comma retry happens only when feet parse and inches don't. If feet
                         // fail to parse, both stay 0 and the height becomes 0.
-                        if (int.TryParse(uiHeightValFeet.text, out feetV) && !float.TryParse(uiHeightValInches.text, out inchesV))
+                        if (int.TryParse(uiHeightValFeet.text, out feetV) && !float.TryParse(uiHeightValInches.text, NumberStyles.Float, CultureInfo.CurrentCulture, out inchesV))
                         {
-                            float.TryParse(uiHeightValInches.text.Replace(".", ","), out inchesV);
+                            float.TryParse(uiHeightValInches.text.Replace(",", "."), out inchesV);
 
                         }
 
@@ -481,7 +481,7 @@ namespace solvira.squatvr
                 float curVal = Variables.Instance.UserHeight;
                 float readVal = 0;
 
-                if (float.TryParse(uiHeight.text, out readVal))
+                if (float.TryParse(uiHeight.text, NumberStyles.Float, CultureInfo.CurrentCulture, out readVal))
                 {
                     // Rewrites only on a real mismatch beyond 0.0001. Otherwise it would reformat
                     // the field every step and fight the user's typing.
@@ -490,7 +490,7 @@ namespace solvira.squatvr
                         uiHeight.text = Variables.Instance.UserHeight.ToString("0.00").Replace(",", ".");
                     }
                 }
-                else if (float.TryParse(uiHeight.text.Replace(".",","), out readVal))
+                else if (float.TryParse(uiHeight.text.Replace(",", "."), out readVal))
                 {
                     if (Mathf.Abs(curVal - readVal) > 0.0001f)
                     {
@@ -689,11 +689,11 @@ namespace solvira.squatvr
                 // Tries '.' then ',' parsing. If both fail, the field is restored from the stored
                 // height.
                 float val = Variables.Instance.UserHeight;
-                if (float.TryParse(uiHeight.text, out val))
+                if (float.TryParse(uiHeight.text, NumberStyles.Float, CultureInfo.CurrentCulture, out val))
                 {
                     Variables.Instance.UserHeight = val;
                 }
-                else if (float.TryParse(uiHeight.text.Replace(".", ","), out val))
+                else if (float.TryParse(uiHeight.text.Replace(",", "."), out val))
                 {
                     Variables.Instance.UserHeight = val;
                 }
@@ -810,7 +810,7 @@ namespace solvira.squatvr
                 // Kept within 0.1–30 s, the same range as the slider curve maximum. Text that
                 // doesn't parse throws here.
                 Variables.Instance.TimeHoldUp = Mathf.Clamp(
-                    float.Parse(uiTimeHoldUp.text), 0.1f, 30f);
+                    float.Parse(uiTimeHoldUp.text.Replace(",", ".")), 0.1f, 30f);
 
                 if (uiTimeHoldUpSlider != null)
                 {
@@ -824,7 +824,7 @@ namespace solvira.squatvr
             if (uiTimeHoldDown != null)
             {
                 Variables.Instance.TimeHoldDown = Mathf.Clamp(
-                    float.Parse(uiTimeHoldDown.text), 0.1f, 30f);
+                    float.Parse(uiTimeHoldDown.text.Replace(",", ".")), 0.1f, 30f);
 
                 if (uiTimeHoldDownSlider != null)
                 {
@@ -843,7 +843,7 @@ namespace solvira.squatvr
             if (uiTimeTransition != null)
             {
                 Variables.Instance.TimeTransition = Mathf.Clamp(
-                    float.Parse(uiTimeTransition.text), 0.1f, 30f);
+                    float.Parse(uiTimeTransition.text.Replace(",", ".")), 0.1f, 30f);
 
                 if (uiTimeTransitionSlider != null)
                 {
