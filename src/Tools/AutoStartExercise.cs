@@ -90,7 +90,9 @@ namespace Solvira.Tools
 					_started = true;
 
 					// Click start buttons
-					Button_startExerciceScene.onClick.Invoke();
+					if(Button_startExerciceScene) {
+						Button_startExerciceScene.onClick.Invoke();
+					}
 					// Do not know when these buttons become enabled, but most of the time not initially.
 					foreach(Button b in Buttons_additionnalCalls) {
 						// Additional buttons that are inactive at the timeout are skipped for
