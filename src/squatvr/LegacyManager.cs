@@ -84,7 +84,6 @@ namespace solvira.squatvr
                     if (p.Value.Name["French"] == "Nombre de cibles par secondes")
                     {
                         Debug.Log("* IMPORTING LEGACY " + p.Value.Name["French"]);
-                        var val = p.Value.Content.ToString();
 
                         var jobj = p.Value.Content as JObject;
                         if (jobj != null)
@@ -110,7 +109,6 @@ namespace solvira.squatvr
                     if (p.Value.Name["French"] == "Taille du viseur" && isLegacy)
                     {
                         Debug.Log("* IMPORTING LEGACY " + p.Value.Name["French"]);
-                        var val = p.Value.Content.ToString();
                         var jobj = p.Value.Content as JObject;
 
                         if (jobj != null)
